@@ -1,0 +1,72 @@
+namespace Zenrerix.Notii.Site.Client.Translates.Properties
+{
+	/// <summary>
+	///   Uma classe de tipo de recurso fortemente tipada para pesquisar cadeias de caracteres localizadas etc.
+	/// </summary>
+	// Essa classe foi gerada automaticamente pela classe StronglyTypedResourceBuilder, pela classe
+	// Visual Studio provedora de funcionalidades, como ResGen ou Visual Studio.
+	// Para adicionar ou remover um associado, edite o arquivo .ResX e execute ResGen novamente ou,
+	// então, recrie o projeto do VS.
+	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "2.0.0.0")]
+	[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+	[global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+	internal class Resources
+	{
+		internal Resources()
+		{
+		}
+
+		private static global::System.Resources.ResourceManager resourceMan;
+
+		private static global::System.Globalization.CultureInfo resourceCulture;
+
+		/// <summary>
+		///   Retorna a instância de ResourceManager armazenada em cache usada por essa classe.
+		/// </summary>
+		[global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+		internal static global::System.Resources.ResourceManager ResourceManager
+		{
+			get
+			{
+				if (object.ReferenceEquals(resourceMan, null))
+				{
+					global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Zenrerix.Notii.Site.Client.Translates.Properties.Resources", typeof(Resources).Assembly);
+					resourceMan = temp;
+				}
+				return resourceMan;
+			}
+		}
+
+		/// <summary>
+		///   Substitui a propriedade CurrentUICulture do thread atual para todas as
+		///   pesquisas de recursos que usam esta classe de tipo de recurso fortemente tipada.
+		/// </summary>
+		[global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+		internal static global::System.Globalization.CultureInfo Culture
+		{
+			get
+			{
+				return resourceCulture;
+			}
+			set
+			{
+				resourceCulture = value;
+			}
+		}
+		internal static string _DevNote
+		{
+			get 
+			{
+				return ResourceManager.GetString("_DevNote", resourceCulture);
+			}
+		}
+
+		internal static string _ReleaseNote
+		{
+			get 
+			{
+				return ResourceManager.GetString("_ReleaseNote", resourceCulture);
+			}
+		}
+	}
+}
