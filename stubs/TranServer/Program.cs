@@ -1,0 +1,1 @@
+namespace TranServer { class Program { static void Main() {} } }
