@@ -2,7 +2,7 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
 {
     using Extensibility;
     using Zenrerix.Component.MsOffice2007.Excel;
-    using Zenrerix.Component.MsOffice2007.PowerPoint.Pptx;
+    using Zenrerix.Component.MsOffice2007.PowerPoint;
     using Zenrerix.Component.MsOffice2007.Word;
     using Zenrerix.Notii.Site.Client.Dialogs;
     using Zenrerix.Notii.Site.Client.Translates;
@@ -11,7 +11,6 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
     using Microsoft.Office.Interop.PowerPoint;
     using Microsoft.Office.Interop.Word;
     using Microsoft.Win32;
-    using Ppt2003;
     using stdole;
     using System;
     using System.Collections;
@@ -19,10 +18,8 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
     using System.IO;
     using System.Runtime.InteropServices;
     using System.Windows.Forms;
-    using Word2003;
     using _Excel = Microsoft.Office.Interop.Excel;
     using _Word = Microsoft.Office.Interop.Word;
-    using Xls2003;
 
     [Guid("182B4B80-3364-4FF2-B6C0-F4F8E248CA15"), ProgId("Zenrerix.Notii.Site.Client.MsOffice2007.Addin.Connect")]
     public class Connect : IDTExtensibility2, IRibbonExtensibility
@@ -472,7 +469,7 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
                 if (loginForm.ShowDialog() == DialogResult.OK)
                 {
                     _strEmail = loginForm._strEmail;
-                    bLogIn = _TranslatesEx.SignIn(_strEmail, loginForm._strPassWord, out strApplyNotifyInfo);
+                    bLogIn = _TranslatesEx.SignIn(_strEmail, loginForm._strPassWord, ref strApplyNotifyInfo);
                     if (bLogIn)
                     {
                         if (loginForm._bSavedEmail)
@@ -604,7 +601,7 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
 
             try
             {
-                bSignOut = _TranslatesEx.SignOut(out strServerMessage);
+                bSignOut = _TranslatesEx.SignOut(ref strServerMessage);
                 if (bSignOut)
                 {
                     if (!bOnDisconnection)
@@ -796,7 +793,7 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
         private bool DoXls(int nRangeType, int nStartPage, int nEndPage)
         {
             bool bDoXls = false;
-            Zenrerix.Component.MsOffice2007.Excel.Xlsx.ExitState nExitState = Zenrerix.Component.MsOffice2007.Excel.Xlsx.ExitState.NOT;
+            Zenrerix.Component.MsOffice2007.Excel.Xlsx.ExitState nExitState = Zenrerix.Component.MsOffice2007.Excel.Xlsx.ExitState.Normal;
 
             XlsxEx xlsxEx = new XlsxEx();
             try
@@ -807,11 +804,11 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
                 xlsxEx.FireEvent += new XlsxEx.FireEventHandler(XlsxEx_FireEvent);
 
                 nExitState = xlsxEx.ScanWorkbook(ref doc);
-                if (nExitState == Zenrerix.Component.MsOffice2007.Excel.Xlsx.ExitState.ERROR)
+                if (nExitState == Zenrerix.Component.MsOffice2007.Excel.Xlsx.ExitState.Exception)
                 {
                     MessageBox.Show(xlsxEx.ErrorMessage);
                 }
-                else if (nExitState == Zenrerix.Component.MsOffice2007.Excel.Xlsx.ExitState.STOPPED)
+                else if (nExitState == Zenrerix.Component.MsOffice2007.Excel.Xlsx.ExitState.StopProcess)
                 {
                     MessageBox.Show("중지 버튼을 눌렀습니다.");
                 }
@@ -848,7 +845,7 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
         private bool DoPpt(int nRangeType, int nStartPage, int nEndPage)
         {
             bool bDoPpt = false;
-            Zenrerix.Component.MsOffice2007.PowerPoint.Pptx.ExitState nExitState = Zenrerix.Component.MsOffice2007.PowerPoint.Pptx.ExitState.NOT;
+            Zenrerix.Component.MsOffice2007.PowerPoint.Pptx.ExitState nExitState = Zenrerix.Component.MsOffice2007.PowerPoint.Pptx.ExitState.Normal;
 
             PptxEx pptxEx = new PptxEx();
             try
@@ -859,11 +856,11 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
                 pptxEx.FireEvent += new PptxEx.FireEventHandler(PptxEx_FireEvent);
 
                 nExitState = pptxEx.ScanPresentation(ref doc);
-                if (nExitState == Zenrerix.Component.MsOffice2007.PowerPoint.Pptx.ExitState.ERROR)
+                if (nExitState == Zenrerix.Component.MsOffice2007.PowerPoint.Pptx.ExitState.Exception)
                 {
                     MessageBox.Show(pptxEx.ErrorMessage);
                 }
-                else if (nExitState == Zenrerix.Component.MsOffice2007.PowerPoint.Pptx.ExitState.STOPPED)
+                else if (nExitState == Zenrerix.Component.MsOffice2007.PowerPoint.Pptx.ExitState.StopProcess)
                 {
                     MessageBox.Show("중지 버튼을 눌렀습니다.");
                 }
@@ -918,7 +915,7 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
         private bool DoDocEx(ref _Word.Document document, int nRangeType, int nStartPage, int nEndPage)
         {
             bool bDoWord = false;
-            Zenrerix.Component.MsOffice2007.Word.Docx.ExitState nExitState = Zenrerix.Component.MsOffice2007.Word.Docx.ExitState.NOT;
+            Zenrerix.Component.MsOffice2007.Word.Docx.ExitState nExitState = Zenrerix.Component.MsOffice2007.Word.Docx.ExitState.Normal;
 
             DocxEx docxEx = new DocxEx();
             try
@@ -927,11 +924,11 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
                 docxEx.FireEvent += new DocxEx.FireEventHandler(DocxEx_FireEvent);
 
                 nExitState = docxEx.ScanDocument(ref document);
-                if (nExitState == Zenrerix.Component.MsOffice2007.Word.Docx.ExitState.ERROR)
+                if (nExitState == Zenrerix.Component.MsOffice2007.Word.Docx.ExitState.Exception)
                 {
                     MessageBox.Show(docxEx.ErrorMessage);
                 }
-                else if (nExitState == Zenrerix.Component.MsOffice2007.Word.Docx.ExitState.STOPPED)
+                else if (nExitState == Zenrerix.Component.MsOffice2007.Word.Docx.ExitState.StopProcess)
                 {
                     MessageBox.Show("중지 버튼을 눌렀습니다.");
                 }
@@ -1005,18 +1002,18 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
         private bool DoTranslate()
         {
             bool bDoTranslate = false;
-            Zenrerix.Notii.Site.Client.Translates.Translate.ExitState nExitState = Zenrerix.Notii.Site.Client.Translates.Translate.ExitState.NOT;
+            Zenrerix.Notii.Site.Client.Translates.Translate.ExitState nExitState = Zenrerix.Notii.Site.Client.Translates.Translate.ExitState.Normal;
             string strApplyNotifyInfo = "";
 
             try
             {
-                nExitState = _TranslatesEx.ArrayTranslate(_TranslatesEx.SrcLangCodes[_nTranLangCodeIndex], _TranslatesEx.TgtLangCodes[_nTranLangCodeIndex], _alSrcTexts, out _alTgtTexts, out strApplyNotifyInfo);
-                if (nExitState == Zenrerix.Notii.Site.Client.Translates.Translate.ExitState.ERROR)
+                nExitState = _TranslatesEx.ArrayTranslate(_TranslatesEx.SrcLangCodes[_nTranLangCodeIndex], _TranslatesEx.TgtLangCodes[_nTranLangCodeIndex], _alSrcTexts, ref _alTgtTexts, ref strApplyNotifyInfo);
+                if (nExitState == Zenrerix.Notii.Site.Client.Translates.Translate.ExitState.Exception)
                 {
                     MessageBox.Show(_TranslatesEx.ErrorMessage);
                     bDoTranslate = false;
                 }
-                else if (nExitState == Zenrerix.Notii.Site.Client.Translates.Translate.ExitState.STOPPED)
+                else if (nExitState == Zenrerix.Notii.Site.Client.Translates.Translate.ExitState.StopProcess)
                 {
                     MessageBox.Show("중지 버튼을 눌렀습니다.");
                     bDoTranslate = false;
@@ -1081,7 +1078,7 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
 
             try
             {
-                bTranslate = _TranslatesEx.SimpleTranslate(simpleForm.SrcLangCode, simpleForm.TgtLangCode, simpleForm.SrcText, out strTgtText, out strApplyNotifyInfo);
+                bTranslate = _TranslatesEx.SimpleTranslate(simpleForm.SrcLangCode, simpleForm.TgtLangCode, simpleForm.SrcText, ref strTgtText, ref strApplyNotifyInfo);
                 if (bTranslate)
                 {
                     simpleForm.TgtText = strTgtText;
@@ -1128,7 +1125,7 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
 
             try
             {
-                bRun = _TranslatesEx.LoadUserWordList(userDictEditForm.UserDictLangCode, out strResults, out strLoginSuccessMessage);
+                bRun = _TranslatesEx.LoadUserWordList(userDictEditForm.UserDictLangCode, ref strResults, ref strLoginSuccessMessage);
                 if (bRun)
                 {
                     userDictEditForm.FireResults = strResults;
@@ -1154,7 +1151,7 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
 
             try
             {
-                bRun = _TranslatesEx.InsertUserWord(userDictEditForm.UserDictLangCode, userDictEditForm.UserSpell, userDictEditForm.UserPumsa, userDictEditForm.UserTerm, out strResults);
+                bRun = _TranslatesEx.InsertUserWord(userDictEditForm.UserDictLangCode, userDictEditForm.UserSpell, userDictEditForm.UserPumsa, userDictEditForm.UserTerm, ref strResults);
                 userDictEditForm.FireResults = strResults;
             }
             catch (Exception fe)
@@ -1173,7 +1170,7 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
 
             try
             {
-                bRun = _TranslatesEx.ModifyUserWord(userDictEditForm.UserDictLangCode, userDictEditForm.UserSpell, userDictEditForm.UserPumsa, userDictEditForm.UserTerm, out strResults);
+                bRun = _TranslatesEx.ModifyUserWord(userDictEditForm.UserDictLangCode, userDictEditForm.UserSpell, userDictEditForm.UserPumsa, userDictEditForm.UserTerm, ref strResults);
                 userDictEditForm.FireResults = strResults;
             }
             catch (Exception fe)
@@ -1192,7 +1189,7 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
 
             try
             {
-                bRun = _TranslatesEx.DeleteUserWord(userDictEditForm.UserDictLangCode, userDictEditForm.UserSpell, out strResults);
+                bRun = _TranslatesEx.DeleteUserWord(userDictEditForm.UserDictLangCode, userDictEditForm.UserSpell, ref strResults);
                 userDictEditForm.FireResults = strResults;
             }
             catch (Exception fe)
@@ -1211,7 +1208,7 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
 
             try
             {
-                bRun = _TranslatesEx.DeleteUserWordList(userDictEditForm.UserDictLangCode, userDictEditForm.UserSpellList, out strResults);
+                bRun = _TranslatesEx.DeleteUserWordList(userDictEditForm.UserDictLangCode, userDictEditForm.UserSpellList, ref strResults);
                 userDictEditForm.FireResults = strResults;
             }
             catch (Exception fe)

@@ -391,6 +391,10 @@ namespace Zenrerix.Notii.Site.Client.Translates
                 {
                     ArrayTranslate(alSrcTexts, ref alTgtTexts);
                 }
+                if (_bStopProcess > 0)
+                {
+                    _exitState = ExitState.StopProcess;
+                }
             }
             catch (System.Exception ex)
             {

@@ -1,0 +1,146 @@
+using System;
+using System.Collections;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+using Zenrerix.Notii.Site.Client.Translates;
+
+// Translate against the stand-in Notii service (TranServer on port 8741, as App.config names it).
+public class TranslateTests : IDisposable
+{
+    // As the add-in's TranslatesEx: FireEvent_SubString overridden, here recording what it is handed.
+    class TranslatesEx : Translate
+    {
+        public ArrayList alEvents = new ArrayList();
+        public override void FireEvent_SubString(int nProgressRate, string strSrcText, string strTgtText)
+        {
+            alEvents.Add(strSrcText + ">" + strTgtText);
+        }
+    }
+
+    const string Email = "tester@notii.kr", EK = "EN-US>KO-KR";
+    IDisposable _server = TestServer.Start();
+    TranslatesEx _tr = new TranslatesEx();
+    string _strMessage = "", _strTgt = "";
+    ArrayList _alTgt = new ArrayList();
+
+    public void Dispose() { _server.Dispose(); }
+
+    static bool SignIn(Translate tr, string strPassWord = "notii1234", string strEmail = Email)
+    {
+        string strNotify = "";
+        return tr.SignIn(strEmail, strPassWord, ref strNotify);
+    }
+
+    Translate.ExitState ArrayTranslate(params string[] strTexts)
+    {
+        return _tr.ArrayTranslate("EN-US", "KO-KR", new ArrayList(strTexts), ref _alTgt, ref _strMessage);
+    }
+
+    [Fact]
+    public void SignIn_FillsLanguagesDictionariesAndNotice()
+    {
+        string strNotify = "";
+        Assert.True(_tr.SignIn(Email, "notii1234", ref strNotify));
+        Assert.Equal(new[] { EK, "KO-KR>EN-US" }, _tr.TranLangCodes);
+        Assert.Equal(new[] { "영한번역", "한영번역" }, _tr.TranLangCodes_Hangule);
+        Assert.Equal(new[] { "EN-US", "KO-KR", "KO-KR", "EN-US" }, _tr.SrcLangCodes.Concat(_tr.TgtLangCodes));
+        Assert.Equal(new[] { EK, "KO-KR>EN-US" }, _tr.UserDictLangCodes);
+        Assert.Equal(new[] { "영한사전", "한영사전" }, _tr.UserDictLangCodes_Hangule);
+        Assert.Equal(new[] { 100, 100 }, _tr.MaxUserWordCounts);
+        Assert.StartsWith("Notii 서비스 점검 안내\r\n2024-01-15\r\n1월 20일", strNotify);
+    }
+
+    [Fact]
+    public void SignIn_WrongPasswordOrAccount_ShowsServiceMessage()
+    {
+        bool bSignedIn = true;
+        var texts = DialogAnswerer.Run(() => bSignedIn = SignIn(_tr, "wrong") | SignIn(_tr, "notii1234", "nobody@notii.kr"),
+            DialogAnswerer.Press(DialogResult.OK), DialogAnswerer.Press(DialogResult.OK));
+        Assert.False(bSignedIn);
+        Assert.Equal(Enumerable.Repeat("이메일 또는 비밀번호가 올바르지 않습니다.", 2), texts);
+    }
+
+    [Fact]
+    public void SignIn_AlreadySignedIn_AsksToEndTheOtherSession()
+    {
+        var other = new TranslatesEx();
+        Assert.True(SignIn(other));
+        bool bNo = true, bYes = false;
+        var texts = DialogAnswerer.Run(() => { bNo = SignIn(_tr); bYes = SignIn(_tr); },
+            DialogAnswerer.Press(DialogResult.No), DialogAnswerer.Press(DialogResult.Yes));
+        Assert.False(bNo);
+        Assert.True(bYes);
+        Assert.Equal("이미 다른 곳에서 로그인 중인 계정입니다.\n\n이전 사용자를 강제 종료하시겠습니까?", texts[1]);
+        Assert.False(other.SignOut(ref _strMessage));
+        Assert.Equal("로그인 정보가 없습니다. 다시 로그인하세요.", _strMessage);
+    }
+
+    [Fact]
+    public void ArrayTranslate_TranslatesAndAnswersRepeatsFromItsCache()
+    {
+        Assert.True(SignIn(_tr));
+        Assert.Equal(Translate.ExitState.Normal, ArrayTranslate("hello world", "good morning."));
+        Assert.Equal(new[] { "안녕 세계", "좋은 아침." }, _alTgt.ToArray());
+        Assert.Equal(new[] { "hello world>안녕 세계", "good morning.>좋은 아침.", ">" }, _tr.alEvents.ToArray());
+
+        _server.Dispose();    // only the cache can answer now
+        Assert.Equal(Translate.ExitState.Normal, ArrayTranslate("good morning."));
+        Assert.Equal(new[] { "좋은 아침." }, _alTgt.ToArray());
+        Assert.Equal(Translate.ExitState.Exception, ArrayTranslate("good"));
+        Assert.NotEmpty(_tr.ErrorMessage);
+    }
+
+    [Fact]
+    public void SimpleTranslate_TranslatesOneText()
+    {
+        Assert.True(SignIn(_tr));
+        Assert.True(_tr.SimpleTranslate("KO-KR", "EN-US", "좋은 아침, 세계!", ref _strTgt, ref _strMessage));
+        Assert.Equal("good morning, world!", _strTgt);
+    }
+
+    [Fact]
+    public void UserDict_AddChangeDeleteDeleteListAndLoad()
+    {
+        string strList = "";
+        Assert.True(SignIn(_tr));
+        Assert.True(_tr.InsertUserWord(EK, "notii", "명사", "노티", ref _strMessage));
+        Assert.False(_tr.InsertUserWord(EK, "notii", "명사", "노티", ref _strMessage));
+        Assert.Equal("이미 등록된 단어입니다.", _strMessage);
+        Assert.True(_tr.ModifyUserWord(EK, "notii", "고유명사", "노티이", ref _strMessage));
+        Assert.True(_tr.InsertUserWord(EK, "office", "명사", "오피스", ref _strMessage));
+        Assert.True(_tr.LoadUserWordList(EK, ref strList, ref _strMessage));
+        Assert.Equal("notii\t고유명사\t노티이\noffice\t명사\t오피스", strList);
+
+        Assert.True(_tr.DeleteUserWord(EK, "office", ref _strMessage));
+        Assert.False(_tr.DeleteUserWord(EK, "office", ref _strMessage));
+        Assert.False(_tr.ModifyUserWord(EK, "office", "명사", "x", ref _strMessage));
+        Assert.Equal("등록되지 않은 단어입니다.", _strMessage);
+        Assert.True(_tr.InsertUserWord(EK, "word", "명사", "워드", ref _strMessage));
+        Assert.True(_tr.DeleteUserWordList(EK, new[] { "notii", "word" }, ref _strMessage));
+        Assert.Equal("2개의 단어를 삭제했습니다.", _strMessage);
+        Assert.True(_tr.LoadUserWordList(EK, ref strList, ref _strMessage));
+        Assert.Equal("", strList);
+    }
+
+    [Fact]
+    public void UserDict_ChangesTheTranslationWhenUserDictNamesTheAccount()
+    {
+        Assert.True(SignIn(_tr));
+        Assert.True(_tr.InsertUserWord(EK, "hello", "감탄사", "여보세요", ref _strMessage));
+        _tr.UserDict = Email;
+        ArrayTranslate("hello world");
+        Assert.Equal(new[] { "여보세요 세계" }, _alTgt.ToArray());
+        _tr.UserDict = "";
+        Assert.True(_tr.SimpleTranslate("EN-US", "KO-KR", "hello", ref _strTgt, ref _strMessage));
+        Assert.Equal("안녕", _strTgt);
+    }
+
+    [Fact]
+    public void SignOut_EndsTheSession()
+    {
+        Assert.True(SignIn(_tr));
+        Assert.True(_tr.SignOut(ref _strMessage));
+        DialogAnswerer.Run(() => Assert.True(SignIn(new TranslatesEx())));    // no "already signed in" question
+    }
+}
