@@ -8,7 +8,7 @@ using Xunit;
 // WinForms under Mono share one display: run the tests one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// Answers the modal forms and MessageBoxes that an action opens on the test thread: a WinForms Timer ticks
+/// Answers the modal forms and MessageBoxes (not the modeless ones) that an action opens on the test thread: a WinForms Timer ticks
 /// inside their modal loop and hands each newly shown form to the next answer, again each tick until the
 /// answer returns true or the form closes (an answer may read, set and close the form).
 public static class DialogAnswerer
@@ -29,7 +29,7 @@ public static class DialogAnswerer
                 if (current != null && (current.IsDisposed || !current.Visible)) { queue.Dequeue(); current = null; }
                 if (current == null)
                 {
-                    current = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && !seen.Contains(f));
+                    current = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal && !seen.Contains(f));
                     if (current == null) return;
                     seen.Add(current);
                     texts.Add(TextOf(current));
