@@ -137,6 +137,11 @@ public class ConnectTests : IDisposable
         }), OK);
         Assert.Equal("tester@notii.kr", strEmail);
         Assert.Equal("로그인이 정상적으로 처리되었습니다.", texts[1]); //no notice again today
+
+        _oHost.Close(); //OnDisconnection signs out: the account signs in again without being asked
+        _oHost = null;
+        string strNotify = "";
+        DialogAnswerer.Run(() => Assert.True(new Zenrerix.Notii.Site.Client.Translates.Translate().SignIn("tester@notii.kr", "notii1234", ref strNotify)));
     }
 
     [Fact]
