@@ -12,8 +12,10 @@ public class TranslateTests : IDisposable
     class TranslatesEx : Translate
     {
         public ArrayList alEvents = new ArrayList();
+        public bool bStopAtFirst;
         public override void FireEvent_SubString(int nProgressRate, string strSrcText, string strTgtText)
         {
+            StopProcess = bStopAtFirst;
             alEvents.Add(strSrcText + ">" + strTgtText);
         }
     }
@@ -89,6 +91,15 @@ public class TranslateTests : IDisposable
         Assert.Equal(new[] { "좋은 아침." }, _alTgt.ToArray());
         Assert.Equal(Translate.ExitState.Exception, ArrayTranslate("good"));
         Assert.NotEmpty(_tr.ErrorMessage);
+    }
+
+    [Fact]
+    public void ArrayTranslate_StopProcess_EndsWithStopProcess()
+    {
+        Assert.True(SignIn(_tr));
+        _tr.bStopAtFirst = true;
+        Assert.Equal(Translate.ExitState.StopProcess, ArrayTranslate("hello", "world"));
+        Assert.Equal(new[] { "hello>안녕", ">" }, _tr.alEvents.ToArray());
     }
 
     [Fact]
