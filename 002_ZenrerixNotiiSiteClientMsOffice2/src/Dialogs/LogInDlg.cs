@@ -7,7 +7,7 @@ namespace Zenrerix.Notii.Site.Client.Dialogs
     /// <summary>
     /// 로그인 창. [확인하면 _strEmail, _strPassWord, _bSavedEmail 을 채운다.]
     /// </summary>
-    public class LogInDlg : Form
+    public class LogInDlg : DlgBase
     {
         public string _strEmail = "";
         public string _strPassWord = "";
@@ -60,15 +60,6 @@ namespace Zenrerix.Notii.Site.Client.Dialogs
             button_Cancel.DialogResult = DialogResult.Cancel;
             AcceptButton = button_OK;
             CancelButton = button_Cancel;
-        }
-
-        private T AddControl<T>(T oControl, string strName, string strText, int nX, int nY, int nWidth, int nHeight) where T : Control
-        {
-            oControl.Name = strName;
-            oControl.Text = strText;
-            oControl.Bounds = new Rectangle(nX, nY, nWidth, nHeight);
-            Controls.Add(oControl);
-            return oControl;
         }
 
         #endregion constructor

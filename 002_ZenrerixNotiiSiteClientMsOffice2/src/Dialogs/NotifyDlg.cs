@@ -7,7 +7,7 @@ namespace Zenrerix.Notii.Site.Client.Dialogs
     /// <summary>
     /// 공지사항 창. [_bCheckedItem: 오늘 하루 이 창을 열지 않음]
     /// </summary>
-    public class NotifyDlg : Form
+    public class NotifyDlg : DlgBase
     {
         public bool _bCheckedItem = false;
 
@@ -54,15 +54,6 @@ namespace Zenrerix.Notii.Site.Client.Dialogs
             button_OK.DialogResult = DialogResult.OK;
             AcceptButton = button_OK;
             CancelButton = button_OK;
-        }
-
-        private T AddControl<T>(T oControl, string strName, string strText, int nX, int nY, int nWidth, int nHeight) where T : Control
-        {
-            oControl.Name = strName;
-            oControl.Text = strText;
-            oControl.Bounds = new Rectangle(nX, nY, nWidth, nHeight);
-            Controls.Add(oControl);
-            return oControl;
         }
 
         #endregion constructor

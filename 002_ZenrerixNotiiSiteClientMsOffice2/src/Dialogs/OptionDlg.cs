@@ -7,7 +7,7 @@ namespace Zenrerix.Notii.Site.Client.Dialogs
     /// <summary>
     /// 옵션 창.
     /// </summary>
-    public class OptionDlg : Form
+    public class OptionDlg : DlgBase
     {
         private string _strErrorMessage = "";
         private CheckBox checkBox_UsedUserDict;
@@ -45,15 +45,6 @@ namespace Zenrerix.Notii.Site.Client.Dialogs
             button_Cancel.DialogResult = DialogResult.Cancel;
             AcceptButton = button_OK;
             CancelButton = button_Cancel;
-        }
-
-        private T AddControl<T>(T oControl, string strName, string strText, int nX, int nY, int nWidth, int nHeight) where T : Control
-        {
-            oControl.Name = strName;
-            oControl.Text = strText;
-            oControl.Bounds = new Rectangle(nX, nY, nWidth, nHeight);
-            Controls.Add(oControl);
-            return oControl;
         }
 
         #endregion constructor

@@ -7,7 +7,7 @@ namespace Zenrerix.Notii.Site.Client.Dialogs
     /// <summary>
     /// 번역 영역 설정 창. [RangeType: 1-전체 2-선택 영역 3-현재 페이지/시트/슬라이드 4-시작~끝 5-단락(Word)]
     /// </summary>
-    public class RangeOptionDlg : Form
+    public class RangeOptionDlg : DlgBase
     {
         private string _strErrorMessage = "";
         private RadioButton[] _rbRangeTypes;
@@ -79,15 +79,6 @@ namespace Zenrerix.Notii.Site.Client.Dialogs
             numericUpDown_StartPage.ValueChanged += numericUpDown_StartPage_ValueChanged;
             numericUpDown_EndPage.ValueChanged += numericUpDown_EndPage_ValueChanged;
             EnablePages();
-        }
-
-        private T AddControl<T>(T oControl, Control oParent, string strName, string strText, int nX, int nY, int nWidth, int nHeight) where T : Control
-        {
-            oControl.Name = strName;
-            oControl.Text = strText;
-            oControl.Bounds = new Rectangle(nX, nY, nWidth, nHeight);
-            oParent.Controls.Add(oControl);
-            return oControl;
         }
 
         private NumericUpDown AddNumeric(Control oParent, string strName, int nX, int nY, int nMin, int nMax, int nValue)

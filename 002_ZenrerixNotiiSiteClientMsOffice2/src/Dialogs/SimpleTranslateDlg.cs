@@ -7,7 +7,7 @@ namespace Zenrerix.Notii.Site.Client.Dialogs
     /// <summary>
     /// 간단 번역 창. [번역 버튼 -> FireEvent, 처리기가 TgtText 를 채운다.]
     /// </summary>
-    public class SimpleTranslateDlg : Form
+    public class SimpleTranslateDlg : DlgBase
     {
         public delegate bool FireEventHandler(object sender, EventArgs e);
 
@@ -77,15 +77,6 @@ namespace Zenrerix.Notii.Site.Client.Dialogs
             button_Close.DialogResult = DialogResult.OK;
             AcceptButton = button_Translate;
             CancelButton = button_Close;
-        }
-
-        private T AddControl<T>(T oControl, string strName, string strText, int nX, int nY, int nWidth, int nHeight) where T : Control
-        {
-            oControl.Name = strName;
-            oControl.Text = strText;
-            oControl.Bounds = new Rectangle(nX, nY, nWidth, nHeight);
-            Controls.Add(oControl);
-            return oControl;
         }
 
         private TextBox AddTextBox(string strName, int nY, bool bReadOnly)

@@ -7,7 +7,7 @@ namespace Zenrerix.Notii.Site.Client.Dialogs
     /// <summary>
     /// 번역 진행 창. [모달리스, 같은 인스턴스를 계속 보였다 숨긴다. 닫기(X)는 숨김.]
     /// </summary>
-    public class TranslateDlg : Form
+    public class TranslateDlg : DlgBase
     {
         public delegate bool FireEventHandler(object sender, EventArgs e);
 
@@ -46,15 +46,6 @@ namespace Zenrerix.Notii.Site.Client.Dialogs
 
             VisibleChanged += TranslateDlg_VisibleChanged;
             FormClosing += TranslateDlg_FormClosing;
-        }
-
-        private T AddControl<T>(T oControl, string strName, string strText, int nX, int nY, int nWidth, int nHeight) where T : Control
-        {
-            oControl.Name = strName;
-            oControl.Text = strText;
-            oControl.Bounds = new Rectangle(nX, nY, nWidth, nHeight);
-            Controls.Add(oControl);
-            return oControl;
         }
 
         #endregion constructor

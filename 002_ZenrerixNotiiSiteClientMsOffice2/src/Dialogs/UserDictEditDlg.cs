@@ -8,7 +8,7 @@ namespace Zenrerix.Notii.Site.Client.Dialogs
     /// <summary>
     /// 사용자 사전 편집 창. [FireResults: 목록 불러오기는 "단어\t품사\t뜻" 줄들, 그 밖에는 서비스 메시지]
     /// </summary>
-    public class UserDictEditDlg : Form
+    public class UserDictEditDlg : DlgBase
     {
         public delegate bool FireEventHandler(object sender, EventArgs e);
 
@@ -110,15 +110,6 @@ namespace Zenrerix.Notii.Site.Client.Dialogs
             label_Message = AddControl(new Label(), "label_Message", "", 12, 372, 536, 20);
             label_Message.ForeColor = Color.Blue;
             label_Message.AutoEllipsis = true;
-        }
-
-        private T AddControl<T>(T oControl, string strName, string strText, int nX, int nY, int nWidth, int nHeight) where T : Control
-        {
-            oControl.Name = strName;
-            oControl.Text = strText;
-            oControl.Bounds = new Rectangle(nX, nY, nWidth, nHeight);
-            Controls.Add(oControl);
-            return oControl;
         }
 
         private Button AddButton(string strName, string strText, int nX)
