@@ -39,7 +39,8 @@ namespace OfficeHost
         /// </summary>
         protected int[] Locate(int nOffset)
         {
-            string[] strLines = GetText().Substring(0, Math.Min(nOffset, GetText().Length)).Split('\n');
+            string strText = GetText();
+            string[] strLines = strText.Substring(0, Math.Min(nOffset, strText.Length)).Split('\n');
             int nPage = 1, nLine = 1;
             for (int i = 0; i < strLines.Length - 1; i++)
             {

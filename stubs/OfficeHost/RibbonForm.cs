@@ -184,7 +184,7 @@ namespace OfficeHost
 
         private void ShowDocument()
         {
-            int nStart = _oView.SelectionStart, nLength = _oView.SelectionLength;
+            int nStart = _oView.SelectionStart;
             _oView.Text = _oDocument.GetText();
             _oView.Select(Math.Min(nStart, _oView.TextLength), 0);
         }
