@@ -493,6 +493,10 @@ namespace Zenrerix.Notii.Site.Client.Translates
                                 }
                             }
                         }
+                        if (alTgtTexts.Count < nCount + i)	//빈 번역은 원문으로 채워 순서를 지킨다.
+                        {
+                            alTgtTexts.Add(strSrcTexts[i - 1]);
+                        }
                         if (_bStopProcess > 0)
                         {
                             break;
@@ -551,9 +555,9 @@ namespace Zenrerix.Notii.Site.Client.Translates
                     strTgtText = (string)alTgtTexts[i];
                     if (string.IsNullOrEmpty(strTgtText))
                     {
+                        alTgtTexts[i] = alSubTgtTexts[nIndex];
                         if ((string)alSubSrcTexts[nIndex] != (string)alSubTgtTexts[nIndex])
                         {
-                            alTgtTexts[i] = alSubTgtTexts[nIndex];
 
                             //캐쉬를 HashTable로 구현.
                             if (_Hashtable.Count == _nMaxHashtableCount)

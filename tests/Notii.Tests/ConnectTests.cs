@@ -201,13 +201,20 @@ public class ConnectTests : IDisposable
     }
 
     [Fact]
-    public void StopButton_EndsTheTranslation_LeavingTheDocument()
+    public void StopButtonOrCloseBox_EndsTheTranslation_LeavingTheDocument()
     {
         Open("word", "hello\nworld\n");
         LogIn();
         object oConnect = typeof(RibbonForm).GetField("_oConnect", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_oHost);
         Form oTranslateDlg = (Form)oConnect.GetType().GetField("_TranslateDlg", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oConnect);
-        oTranslateDlg.VisibleChanged += (s, e) => { if (oTranslateDlg.Visible) Find<Button>(oTranslateDlg, "button_Stop").PerformClick(); };
+        bool bCloseBox = false;
+        oTranslateDlg.VisibleChanged += (s, e) =>
+        {
+            if (oTranslateDlg.Visible && bCloseBox) oTranslateDlg.Close();
+            else if (oTranslateDlg.Visible) Find<Button>(oTranslateDlg, "button_Stop").PerformClick();
+        };
+        Assert.Equal(new[] { "번역 영역", "중지 버튼을 눌렀습니다." }, Click("button_Translate", Range(1), OK));
+        bCloseBox = true;
         Assert.Equal(new[] { "번역 영역", "중지 버튼을 눌렀습니다." }, Click("button_Translate", Range(1), OK));
         Assert.Equal("hello\nworld\n", File.ReadAllText(_strFile));
     }

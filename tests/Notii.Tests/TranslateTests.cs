@@ -1,6 +1,10 @@
 using System;
 using System.Collections;
 using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Text;
+using System.Web.Services.Protocols;
 using System.Windows.Forms;
 using Xunit;
 using Zenrerix.Notii.Site.Client.Translates;
@@ -82,15 +86,41 @@ public class TranslateTests : IDisposable
     public void ArrayTranslate_TranslatesAndAnswersRepeatsFromItsCache()
     {
         Assert.True(SignIn(_tr));
-        Assert.Equal(Translate.ExitState.Normal, ArrayTranslate("hello world", "good morning."));
-        Assert.Equal(new[] { "안녕 세계", "좋은 아침." }, _alTgt.ToArray());
-        Assert.Equal(new[] { "hello world>안녕 세계", "good morning.>좋은 아침.", ">" }, _tr.alEvents.ToArray());
+        Assert.Equal(Translate.ExitState.Normal, ArrayTranslate("hello world", "zenrerix", "good morning."));
+        Assert.Equal(new[] { "안녕 세계", "zenrerix", "좋은 아침." }, _alTgt.ToArray());    // no word known: the source stays
+        Assert.Equal(new[] { "hello world>안녕 세계", "zenrerix>zenrerix", "good morning.>좋은 아침.", ">" }, _tr.alEvents.ToArray());
 
         _server.Dispose();    // only the cache can answer now
         Assert.Equal(Translate.ExitState.Normal, ArrayTranslate("good morning."));
         Assert.Equal(new[] { "좋은 아침." }, _alTgt.ToArray());
         Assert.Equal(Translate.ExitState.Exception, ArrayTranslate("good"));
         Assert.NotEmpty(_tr.ErrorMessage);
+    }
+
+    [Fact]
+    public void ArrayTranslate_EmptyEntryFromTheService_KeepsItsSourceInPlace()
+    {
+        // a service that answers one sentence with an empty entry and another with a bare newline
+        using (var listener = new HttpListener())
+        {
+            listener.Prefixes.Add("http://127.0.0.1:8742/");
+            listener.Start();
+            listener.BeginGetContext(ar =>
+            {
+                HttpListenerContext context = listener.EndGetContext(ar);
+                byte[] reply = Encoding.UTF8.GetBytes("<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>"
+                    + "<NSentArrayTranslationResponse xmlns=\"http://mobile.zenrerix.com/\"><NSentArrayTranslationResult><string>100\t000\t</string>"
+                    + "<string>true\t안녕\n</string><string></string><string>\n</string><string>true\t세계\n</string>"
+                    + "</NSentArrayTranslationResult></NSentArrayTranslationResponse></soap:Body></soap:Envelope>");
+                context.Response.ContentType = "text/xml; charset=utf-8";
+                context.Response.OutputStream.Write(reply, 0, reply.Length);
+                context.Response.Close();
+            }, null);
+            object oTranService = typeof(Translate).GetField("_TranService", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_tr);
+            ((SoapHttpClientProtocol)oTranService).Url = "http://127.0.0.1:8742/";
+            Assert.Equal(Translate.ExitState.Normal, ArrayTranslate("hello", "zenrerix", "notii", "world"));
+            Assert.Equal(new[] { "안녕", "zenrerix", "notii", "세계" }, _alTgt.ToArray());
+        }
     }
 
     [Fact]

@@ -95,9 +95,10 @@ namespace Zenrerix.Notii.Site.Client.Dialogs
         {
             if (e.CloseReason == CloseReason.UserClosing)
             {
-                //다시 보여주기 위해 닫지 않고 숨긴다.
+                //다시 보여주기 위해 닫지 않고 숨긴다. 진행 중인 번역은 중지 버튼처럼 멈춘다.
                 e.Cancel = true;
                 Hide();
+                button_Stop_Click(sender, e);
             }
         }
 
