@@ -19,6 +19,7 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
     using System.Runtime.InteropServices;
     using System.Windows.Forms;
     using _Excel = Microsoft.Office.Interop.Excel;
+    using _PowerPoint = Microsoft.Office.Interop.PowerPoint;
     using _Word = Microsoft.Office.Interop.Word;
 
     [Guid("182B4B80-3364-4FF2-B6C0-F4F8E248CA15"), ProgId("Zenrerix.Notii.Site.Client.MsOffice2007.Addin.Connect")]
@@ -75,8 +76,7 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
         }
         string IRibbonExtensibility.GetCustomUI(string RibbonID)
         {
-            string str = Notii.Site.Client.MsOffice2007.Addin.Properties.Resources.Ribbon;
-            return str;
+            return Properties.Resources.Ribbon;
         }
         public void OnLoad(IRibbonUI ribbon)
         {
@@ -252,27 +252,27 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
                 case "button_LogIn":
                     if (_bLogIn)
                     {
-                        ipd = PictureConverter.IconToPictureDisp(Notii.Site.Client.MsOffice2007.Addin.Properties.Resources.LogOut);
+                        ipd = PictureConverter.IconToPictureDisp(Properties.Resources.LogOut);
                     }
                     else
                     {
-                        ipd = PictureConverter.IconToPictureDisp(Notii.Site.Client.MsOffice2007.Addin.Properties.Resources.LogIn);
+                        ipd = PictureConverter.IconToPictureDisp(Properties.Resources.LogIn);
                     }
                     break;
                 case "button_Translate":
-                    ipd = PictureConverter.IconToPictureDisp(Notii.Site.Client.MsOffice2007.Addin.Properties.Resources.Translate);
+                    ipd = PictureConverter.IconToPictureDisp(Properties.Resources.Translate);
                     break;
                 case "button_SimpleTranslate":
-                    ipd = PictureConverter.IconToPictureDisp(Notii.Site.Client.MsOffice2007.Addin.Properties.Resources.SimpleTranslate);
+                    ipd = PictureConverter.IconToPictureDisp(Properties.Resources.SimpleTranslate);
                     break;
                 case "button_UserDict":
-                    ipd = PictureConverter.IconToPictureDisp(Notii.Site.Client.MsOffice2007.Addin.Properties.Resources.UserDict);
+                    ipd = PictureConverter.IconToPictureDisp(Properties.Resources.UserDict);
                     break;
                 case "button_Option":
-                    ipd = PictureConverter.IconToPictureDisp(Notii.Site.Client.MsOffice2007.Addin.Properties.Resources.Option);
+                    ipd = PictureConverter.IconToPictureDisp(Properties.Resources.Option);
                     break;
                 case "button_Reserved":
-                    ipd = PictureConverter.IconToPictureDisp(Notii.Site.Client.MsOffice2007.Addin.Properties.Resources.Reserved);
+                    ipd = PictureConverter.IconToPictureDisp(Properties.Resources.Reserved);
                     break;
                 default:
                     break;
@@ -354,8 +354,6 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
         }
         public void OnAction(IRibbonControl control)
         {
-            object m = Type.Missing;
-
             switch (control.Id)
             {
                 case "button_LogIn":
@@ -447,7 +445,6 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
         }
         public void OnChange(IRibbonControl control, string text)
         {
-            object m = Type.Missing;
         }
 
         private bool SignIn()
@@ -637,7 +634,7 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
 
             try
             {
-                bTranslate = GetRanageOption(_strOfficeName, out nRangeType, out nStartPage, out nEndPage);
+                bTranslate = GetRangeOption(_strOfficeName, out nRangeType, out nStartPage, out nEndPage);
                 if (!bTranslate)
                 {
                     return bTranslate;
@@ -692,7 +689,7 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
 
             return bTranslate;
         }
-        private bool GetRanageOption(string strOfficeName, out int nRangeType, out int nStartPage, out int nEndPage)
+        private bool GetRangeOption(string strOfficeName, out int nRangeType, out int nStartPage, out int nEndPage)
         {
             nRangeType = -1;
             nStartPage = 0;
@@ -710,8 +707,8 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
 
                         break;
                     case "microsoft powerpoint":
-                        Microsoft.Office.Interop.PowerPoint.Application application2 = (Microsoft.Office.Interop.PowerPoint.Application)_applicationObject;
-                        Microsoft.Office.Interop.PowerPoint.Presentation doc2 = application2.ActivePresentation;
+                        _PowerPoint.Application application2 = (_PowerPoint.Application)_applicationObject;
+                        _PowerPoint.Presentation doc2 = application2.ActivePresentation;
                         nEndPage = doc2.Slides.Count;
 
                         break;
@@ -793,7 +790,7 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
         private bool DoXls(int nRangeType, int nStartPage, int nEndPage)
         {
             bool bDoXls = false;
-            Zenrerix.Component.MsOffice2007.Excel.Xlsx.ExitState nExitState = Zenrerix.Component.MsOffice2007.Excel.Xlsx.ExitState.Normal;
+            Xlsx.ExitState nExitState = Xlsx.ExitState.Normal;
 
             XlsxEx xlsxEx = new XlsxEx();
             try
@@ -804,11 +801,11 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
                 xlsxEx.FireEvent += new XlsxEx.FireEventHandler(XlsxEx_FireEvent);
 
                 nExitState = xlsxEx.ScanWorkbook(ref doc);
-                if (nExitState == Zenrerix.Component.MsOffice2007.Excel.Xlsx.ExitState.Exception)
+                if (nExitState == Xlsx.ExitState.Exception)
                 {
                     MessageBox.Show(xlsxEx.ErrorMessage);
                 }
-                else if (nExitState == Zenrerix.Component.MsOffice2007.Excel.Xlsx.ExitState.StopProcess)
+                else if (nExitState == Xlsx.ExitState.StopProcess)
                 {
                     MessageBox.Show("중지 버튼을 눌렀습니다.");
                 }
@@ -845,22 +842,22 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
         private bool DoPpt(int nRangeType, int nStartPage, int nEndPage)
         {
             bool bDoPpt = false;
-            Zenrerix.Component.MsOffice2007.PowerPoint.Pptx.ExitState nExitState = Zenrerix.Component.MsOffice2007.PowerPoint.Pptx.ExitState.Normal;
+            Pptx.ExitState nExitState = Pptx.ExitState.Normal;
 
             PptxEx pptxEx = new PptxEx();
             try
             {
-                Microsoft.Office.Interop.PowerPoint.Application application = (Microsoft.Office.Interop.PowerPoint.Application)_applicationObject;
-                Microsoft.Office.Interop.PowerPoint.Presentation doc = application.ActivePresentation;
+                _PowerPoint.Application application = (_PowerPoint.Application)_applicationObject;
+                _PowerPoint.Presentation doc = application.ActivePresentation;
                 pptxEx.Init(nRangeType, nStartPage, nEndPage, _bOutSrcAndTgt);
                 pptxEx.FireEvent += new PptxEx.FireEventHandler(PptxEx_FireEvent);
 
                 nExitState = pptxEx.ScanPresentation(ref doc);
-                if (nExitState == Zenrerix.Component.MsOffice2007.PowerPoint.Pptx.ExitState.Exception)
+                if (nExitState == Pptx.ExitState.Exception)
                 {
                     MessageBox.Show(pptxEx.ErrorMessage);
                 }
-                else if (nExitState == Zenrerix.Component.MsOffice2007.PowerPoint.Pptx.ExitState.StopProcess)
+                else if (nExitState == Pptx.ExitState.StopProcess)
                 {
                     MessageBox.Show("중지 버튼을 눌렀습니다.");
                 }
@@ -915,7 +912,7 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
         private bool DoDocEx(ref _Word.Document document, int nRangeType, int nStartPage, int nEndPage)
         {
             bool bDoWord = false;
-            Zenrerix.Component.MsOffice2007.Word.Docx.ExitState nExitState = Zenrerix.Component.MsOffice2007.Word.Docx.ExitState.Normal;
+            Docx.ExitState nExitState = Docx.ExitState.Normal;
 
             DocxEx docxEx = new DocxEx();
             try
@@ -924,11 +921,11 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
                 docxEx.FireEvent += new DocxEx.FireEventHandler(DocxEx_FireEvent);
 
                 nExitState = docxEx.ScanDocument(ref document);
-                if (nExitState == Zenrerix.Component.MsOffice2007.Word.Docx.ExitState.Exception)
+                if (nExitState == Docx.ExitState.Exception)
                 {
                     MessageBox.Show(docxEx.ErrorMessage);
                 }
-                else if (nExitState == Zenrerix.Component.MsOffice2007.Word.Docx.ExitState.StopProcess)
+                else if (nExitState == Docx.ExitState.StopProcess)
                 {
                     MessageBox.Show("중지 버튼을 눌렀습니다.");
                 }
@@ -982,7 +979,7 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
                     if (_nSrcTextsIndex < _alTgtTexts.Count)
                     {
                         strTgtText = _alTgtTexts[_nSrcTextsIndex].ToString();
-                        nProgressRate = ((_alTgtTexts.Count - (_alTgtTexts.Count - (_nSrcTextsIndex + 1))) * 100) / _alTgtTexts.Count;
+                        nProgressRate = ((_nSrcTextsIndex + 1) * 100) / _alTgtTexts.Count;
                         _TranslateDlg.SetProgressbarRate(nProgressRate);
                         _TranslateDlg.SetLabelText(string.Format("치환중: {0}%, {1}", nProgressRate, strTgtText));
                     }
@@ -1002,18 +999,18 @@ namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
         private bool DoTranslate()
         {
             bool bDoTranslate = false;
-            Zenrerix.Notii.Site.Client.Translates.Translate.ExitState nExitState = Zenrerix.Notii.Site.Client.Translates.Translate.ExitState.Normal;
+            Translate.ExitState nExitState = Translate.ExitState.Normal;
             string strApplyNotifyInfo = "";
 
             try
             {
                 nExitState = _TranslatesEx.ArrayTranslate(_TranslatesEx.SrcLangCodes[_nTranLangCodeIndex], _TranslatesEx.TgtLangCodes[_nTranLangCodeIndex], _alSrcTexts, ref _alTgtTexts, ref strApplyNotifyInfo);
-                if (nExitState == Zenrerix.Notii.Site.Client.Translates.Translate.ExitState.Exception)
+                if (nExitState == Translate.ExitState.Exception)
                 {
                     MessageBox.Show(_TranslatesEx.ErrorMessage);
                     bDoTranslate = false;
                 }
-                else if (nExitState == Zenrerix.Notii.Site.Client.Translates.Translate.ExitState.StopProcess)
+                else if (nExitState == Translate.ExitState.StopProcess)
                 {
                     MessageBox.Show("중지 버튼을 눌렀습니다.");
                     bDoTranslate = false;
