@@ -23,11 +23,11 @@ namespace Zenrerix.Notii.Site.Client.Translates
         //번역 처리 관련변수.
         private string _strSrcLangCode = "";
         private string _strTgtLangCode = "";
-        private int _bStopProcess = 0;
+        private int _nStopProcess = 0;
         private int _nMaxTranslateCount = 30;
-        private Hashtable _Hashtable = new Hashtable();
-        private ArrayList _alHashtable = new ArrayList();
-        private int _nMaxHashtableCount = 5000;
+        private Hashtable _htCache = new Hashtable();
+        private ArrayList _alCacheKeys = new ArrayList();
+        private int _nMaxCacheCount = 5000;
 
         private string[] _strTranLangCodes;			//지원되는 번역언어 코드. [당장 사용할 곳은 없지만 다양한 번역을 제공할 경우를 대비해.]
         private string[] _strTranLangCodes_Hangule;	//지원되는 번역언어 이름. [한글로 표시]
@@ -55,7 +55,7 @@ namespace Zenrerix.Notii.Site.Client.Translates
 
         public bool StopProcess
         {
-            set { _bStopProcess = value?1:0; }
+            set { _nStopProcess = value?1:0; }
         }
 
         ///<summary>
@@ -292,7 +292,7 @@ namespace Zenrerix.Notii.Site.Client.Translates
                 nLength = strNotifyInfos.GetLength(0);
                 for (int i = 0; i < nLength; i += 3)
                 {
-                    strNotifyMessage += strNotifyInfos[0 + i];
+                    strNotifyMessage += strNotifyInfos[i];
                     strNotifyMessage += "\r\n";
                     strNotifyMessage += strNotifyInfos[1 + i];
                     strNotifyMessage += "\r\n";
@@ -361,7 +361,7 @@ namespace Zenrerix.Notii.Site.Client.Translates
         public ExitState ArrayTranslate(string strSrcLangCode, string strTgtLangCode, ArrayList alSrcTexts, ref ArrayList alTgtTexts, ref string strMessage)
         {
             _strErrorMessage = "";
-            _bStopProcess = 0;
+            _nStopProcess = 0;
             _exitState = ExitState.Normal;
 
             alTgtTexts.Clear();
@@ -391,7 +391,7 @@ namespace Zenrerix.Notii.Site.Client.Translates
                 {
                     ArrayTranslate(alSrcTexts, ref alTgtTexts);
                 }
-                if (_bStopProcess > 0)
+                if (_nStopProcess > 0)
                 {
                     _exitState = ExitState.StopProcess;
                 }
@@ -420,9 +420,9 @@ namespace Zenrerix.Notii.Site.Client.Translates
             {
                 for (int i = 0; i < alSrcTexts.Count; i++)
                 {
-                    if (_Hashtable.ContainsKey(alSrcTexts[i]))
+                    if (_htCache.ContainsKey(alSrcTexts[i]))
                     {
-                        alTgtTexts.Add(_Hashtable[alSrcTexts[i]]);
+                        alTgtTexts.Add(_htCache[alSrcTexts[i]]);
                     }
                     else
                     {
@@ -497,12 +497,12 @@ namespace Zenrerix.Notii.Site.Client.Translates
                         {
                             alTgtTexts.Add(strSrcTexts[i - 1]);
                         }
-                        if (_bStopProcess > 0)
+                        if (_nStopProcess > 0)
                         {
                             break;
                         }
                     }
-                    if (_bStopProcess > 0)
+                    if (_nStopProcess > 0)
                     {
                         break;
                     }
@@ -511,7 +511,7 @@ namespace Zenrerix.Notii.Site.Client.Translates
                 }
 
                 FireEvent_SubString(100, "", "");	//ProgressBar 100%로 설정하기 위해.
-                if (_bStopProcess == 0)	//정상 종료.
+                if (_nStopProcess == 0)	//정상 종료.
                 {
                     bResult = true;
                 }
@@ -532,7 +532,7 @@ namespace Zenrerix.Notii.Site.Client.Translates
         /// <returns></returns>
         private int GetProgressRate(int nIndex, int nCount)
         {
-            return (nCount - (nCount - nIndex)) * 100 / nCount;
+            return nIndex * 100 / nCount;
         }
 
         /// <summary>
@@ -560,28 +560,28 @@ namespace Zenrerix.Notii.Site.Client.Translates
                         {
 
                             //캐쉬를 HashTable로 구현.
-                            if (_Hashtable.Count == _nMaxHashtableCount)
+                            if (_htCache.Count == _nMaxCacheCount)
                             {
-                                _Hashtable.Remove(_alHashtable[0]);
-                                _alHashtable.RemoveAt(0);
+                                _htCache.Remove(_alCacheKeys[0]);
+                                _alCacheKeys.RemoveAt(0);
                             }
-                            if (!_Hashtable.Contains(alSrcTexts[i]))
+                            if (!_htCache.Contains(alSrcTexts[i]))
                             {
                                 if (!string.IsNullOrEmpty((string)alTgtTexts[i]))
                                 {
-                                    _Hashtable.Add(alSrcTexts[i], alTgtTexts[i]);
-                                    _alHashtable.Add(alSrcTexts[i]);
+                                    _htCache.Add(alSrcTexts[i], alTgtTexts[i]);
+                                    _alCacheKeys.Add(alSrcTexts[i]);
                                 }
                             }
                         }
                         nIndex++;
                     }
-                    if (_bStopProcess > 0)
+                    if (_nStopProcess > 0)
                     {
                         break;
                     }
                 }
-                if (_bStopProcess == 0)	//정상 종료.
+                if (_nStopProcess == 0)	//정상 종료.
                 {
                     bResult = true;
                 }
@@ -806,10 +806,10 @@ namespace Zenrerix.Notii.Site.Client.Translates
 
                 using (MemoryStream ms = new MemoryStream())
                 {
-                    using (GZipStream Compress = new GZipStream(ms, CompressionMode.Compress, true))
+                    using (GZipStream zipStream = new GZipStream(ms, CompressionMode.Compress, true))
                     {
-                        Compress.Write(bytedata, 0, bytedata.Length);
-                        Compress.Close();
+                        zipStream.Write(bytedata, 0, bytedata.Length);
+                        zipStream.Close();
                     }
                     ms.Position = 0;
 
@@ -834,25 +834,25 @@ namespace Zenrerix.Notii.Site.Client.Translates
             string true_data = null;
             try
             {
-                byte[] intputdata = Convert.FromBase64String(strCompressedText);
+                byte[] inputdata = Convert.FromBase64String(strCompressedText);
                 using (MemoryStream ms = new MemoryStream())
                 {
-                    int dataLength = BitConverter.ToInt32(intputdata, 0);
+                    int dataLength = BitConverter.ToInt32(inputdata, 0);
 
-                    ms.Write(intputdata, 4, intputdata.Length - 4);
+                    ms.Write(inputdata, 4, inputdata.Length - 4);
 
                     byte[] buffer = new byte[dataLength];
 
                     ms.Position = 0;
-                    using (GZipStream Compress = new GZipStream(ms, CompressionMode.Decompress))
+                    using (GZipStream zipStream = new GZipStream(ms, CompressionMode.Decompress))
                     {
                         int nRead = 0;
                         int nTotal = 0;
-                        while (nTotal < buffer.Length && (nRead = Compress.Read(buffer, nTotal, buffer.Length - nTotal)) > 0)
+                        while (nTotal < buffer.Length && (nRead = zipStream.Read(buffer, nTotal, buffer.Length - nTotal)) > 0)
                         {
                             nTotal += nRead;
                         }
-                        Compress.Close();
+                        zipStream.Close();
                     }
 
 
