@@ -90,13 +90,12 @@ namespace Zenrerix.Component.MsOffice2007.Word
             object oMissing = Missing.Value;
 
             object oFileName = strFileName;
-            object oNewTemplate = null;
-            object oReadOnly = false;
+            object oVisible = false;
 
             try
             {
                 _oApplicationClass = new Word.ApplicationClass();
-                _oDocument = _oApplicationClass.Documents.Open(ref oFileName, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oReadOnly, ref oMissing, ref oMissing, ref oMissing, ref oMissing);
+                _oDocument = _oApplicationClass.Documents.Open(ref oFileName, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oVisible, ref oMissing, ref oMissing, ref oMissing, ref oMissing);
 
                 strRetFileName = _oDocument.Path + "\\" + "번역_" + _oDocument.Name;
                 oFileName = strRetFileName;
@@ -155,7 +154,7 @@ namespace Zenrerix.Component.MsOffice2007.Word
 
             object oFileName = strFileName;                        
             object oReadOnly = true;
-            object oNewTemplate = false;
+            object oVisible = false;
 
             try
             {
@@ -165,7 +164,7 @@ namespace Zenrerix.Component.MsOffice2007.Word
                 else
                     oReadOnly = false;
 
-                _oDocument = _oApplicationClass.Documents.Open(ref oFileName, ref oMissing, ref oReadOnly, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oNewTemplate, ref oMissing, ref oMissing, ref oMissing, ref oMissing);
+                _oDocument = _oApplicationClass.Documents.Open(ref oFileName, ref oMissing, ref oReadOnly, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oVisible, ref oMissing, ref oMissing, ref oMissing, ref oMissing);
                 oExitState = ScanDocument(ref _oDocument);
                 if (oExitState == ExitState.Normal)
                 {
@@ -270,8 +269,8 @@ namespace Zenrerix.Component.MsOffice2007.Word
             Word.Selection oSelection = null;
             Word.Range oRange = null;
 
-            object oIndex1 = (int)Word.WdGoToItem.wdGoToPage;
-            object oIndex2 = (int)Word.WdGoToDirection.wdGoToAbsolute;
+            object oGoToItem = (int)Word.WdGoToItem.wdGoToPage;
+            object oGoToDirection = (int)Word.WdGoToDirection.wdGoToAbsolute;
 
             object oPage = _nStartPage;
             object oDummy = "";
@@ -283,7 +282,7 @@ namespace Zenrerix.Component.MsOffice2007.Word
             {
                 oSelection = _oDocument.Application.Selection;
 
-                oSelection.GoTo(ref oIndex1, ref oIndex2, ref oPage, ref oDummy);
+                oSelection.GoTo(ref oGoToItem, ref oGoToDirection, ref oPage, ref oDummy);
                 nStart = oSelection.Start;
                 if (_nEndPage == _oDocument.ActiveWindow.Panes[1].Pages.Count)
                 {
@@ -299,7 +298,7 @@ namespace Zenrerix.Component.MsOffice2007.Word
                 else
                 {                    
                     oPage = _nEndPage + 1;
-                    oSelection.GoTo(ref oIndex1, ref oIndex2, ref oPage, ref oDummy);
+                    oSelection.GoTo(ref oGoToItem, ref oGoToDirection, ref oPage, ref oDummy);
                     nEnd = oSelection.Start - 1;                    
                 }
                 oSelection.Start = nStart;
