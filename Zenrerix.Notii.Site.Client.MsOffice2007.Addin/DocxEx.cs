@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
 {
     /// <summary>
-    /// Word<Paired>Event Arguments
+    /// Word event arguments
     /// </summary>
     public class DocEventArgs : System.EventArgs
     {

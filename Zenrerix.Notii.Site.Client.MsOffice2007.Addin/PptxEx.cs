@@ -4,7 +4,7 @@ using Zenrerix.Component.MsOffice2007.PowerPoint;
 
 namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin{
    /// <summary>
-   /// PowerPoint<Paired>Event Arguments
+   /// PowerPoint event arguments
    /// </summary>
     public class PptEventArgs : EventArgs
     {

@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin
 {
     /// <summary>
-    /// Translate<Paired>Event Arguments
+    /// Translate event arguments
     /// </summary>
     public class TranslateEventArgs : System.EventArgs
     {

@@ -4,7 +4,7 @@ using Zenrerix.Component.MsOffice2007.Excel;
 
 namespace Zenrerix.Notii.Site.Client.MsOffice2007.Addin{
     /// <summary>
-    /// Exel<Paired>Event Arguments
+    /// Excel event arguments
     /// </summary>
     public class XlsEventArgs : EventArgs
     {
